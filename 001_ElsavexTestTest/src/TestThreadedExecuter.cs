@@ -1,0 +1,73 @@
+using System;
+using System.Threading;
+
+using Library;
+
+using NUnit.Framework;
+
+using Rhino.Mocks;
+
+namespace Elsavex.Test.Test
+{
+	[TestFixture]
+	public class TestThreadedExecuter
+	{
+		[Test]
+		public void TestThreadedExecuterNormalBehavior()
+		{
+			var view = MockRepository.GenerateStub<IThreadedExecuterView>();
+			int result = 0;
+			bool didComplete = false;
+			var waiter = new AutoResetEvent(false);
+
+			using (ThreadedExecuter<int> executer = new ThreadedExecuter<int>(view))
+			{
+				executer.Process(
+					() =>
+					{
+						Thread.Sleep(1000);
+						return 42;
+					})
+					.WhenFinished(
+						(workerResult) =>
+						{
+							result = workerResult;
+							didComplete = true;
+							waiter.Set();
+						})
+					.Run();
+			}
+
+			// Wait for the background worker to respond to post task.
+			waiter.WaitOne(2000);
+
+			Assert.AreEqual(42, result);
+			Assert.IsTrue(didComplete);
+		}
+
+		[Test]
+		public void TestThreadedExecuterDoesPostTaskOnException()
+		{
+			var view = MockRepository.GenerateStub<IThreadedExecuterView>();
+			bool didComplete = false;
+			var waiter = new AutoResetEvent(false);
+
+			using (ThreadedExecuter<int> executer = new ThreadedExecuter<int>(view))
+			{
+				executer.Process(() => { throw new Exception("Unexpected drama"); })
+					.WhenFinished((workerResult) => { })
+					.Finally(() =>
+					{
+						didComplete = true;
+						waiter.Set();
+					})
+					.Run();
+			}
+
+			// Wait for the background worker to respond to post task.
+			waiter.WaitOne(2000);
+
+			Assert.IsTrue(didComplete);
+		}
+	}
+}

@@ -1,0 +1,4 @@
+namespace Library
+{
+    public delegate T ThreadedExecuterDelegate<T>();
+}
