@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 
 using Library;
@@ -68,6 +69,50 @@ namespace Elsavex.Test.Test
 			waiter.WaitOne(2000);
 
 			Assert.IsTrue(didComplete);
+		}
+
+		[Test]
+		public void TestThreadedExecuterTellsViewWaitReleaseAndErrors()
+		{
+			var view = new RecordingView();
+
+			using (ThreadedExecuter<int> executer = new ThreadedExecuter<int>(view))
+			{
+				executer.Process(() => { throw new Exception("Work failed"); })
+					.WhenFinished((workerResult) => { })
+					.Finally(() => { throw new Exception("Finally failed"); })
+					.Run();
+			}
+
+			// The view signals once it has been told all four things.
+			view.Waiter.WaitOne(2000);
+
+			CollectionAssert.AreEqual(
+				new[] { "SetWait(False)", "HandleException(Work failed)", "SetWait(True)", "HandleException(Finally failed)" },
+				view.Calls);
+		}
+
+		private class RecordingView : IThreadedExecuterView
+		{
+			public readonly List<string> Calls = new List<string>();
+			public readonly AutoResetEvent Waiter = new AutoResetEvent(false);
+
+			public void SetWait(bool isEnabled)
+			{
+				Record("SetWait(" + isEnabled + ")");
+			}
+
+			public void HandleException(Exception ex)
+			{
+				Record("HandleException(" + ex.Message + ")");
+			}
+
+			private void Record(string call)
+			{
+				Calls.Add(call);
+				if (Calls.Count == 4)
+					Waiter.Set();
+			}
 		}
 	}
 }
