@@ -79,17 +79,41 @@ namespace Elsavex.Test.Test
 			using (ThreadedExecuter<int> executer = new ThreadedExecuter<int>(view))
 			{
 				executer.Process(() => { throw new Exception("Work failed"); })
-					.WhenFinished((workerResult) => { })
+					.WhenFinished((workerResult) => { throw new Exception("Finished failed"); })
 					.Finally(() => { throw new Exception("Finally failed"); })
 					.Run();
 			}
 
-			// The view signals once it has been told all four things.
+			// The view signals once it has been told all five things.
 			view.Waiter.WaitOne(2000);
 
 			CollectionAssert.AreEqual(
-				new[] { "SetWait(False)", "HandleException(Work failed)", "SetWait(True)", "HandleException(Finally failed)" },
+				new[] { "SetWait(False)", "HandleException(Work failed)", "HandleException(Finished failed)", "SetWait(True)", "HandleException(Finally failed)" },
 				view.Calls);
+		}
+
+		[Test]
+		public void TestThreadedExecuterRunsWithoutView()
+		{
+			int result = 0;
+			var waiter = new AutoResetEvent(false);
+
+			using (ThreadedExecuter<int> executer = new ThreadedExecuter<int>())
+			{
+				executer.Process(() => 42)
+					.WhenFinished(
+						(workerResult) =>
+						{
+							result = workerResult;
+							waiter.Set();
+						})
+					.Run();
+			}
+
+			// Wait for the background worker to respond to post task.
+			waiter.WaitOne(2000);
+
+			Assert.AreEqual(42, result);
 		}
 
 		private class RecordingView : IThreadedExecuterView
@@ -110,7 +134,7 @@ namespace Elsavex.Test.Test
 			private void Record(string call)
 			{
 				Calls.Add(call);
-				if (Calls.Count == 4)
+				if (Calls.Count == 5)
 					Waiter.Set();
 			}
 		}

@@ -19,7 +19,7 @@ namespace Library
 
         public ThreadedExecuter<T> Process(ThreadedExecuterDelegate<T> GetResultsAction)
         {
-            View.SetWait(false);
+            View?.SetWait(false);
 
             worker = new BackgroundWorker();
             worker.DoWork += (sender, e) => {
@@ -29,7 +29,7 @@ namespace Library
                  }
                  catch (Exception ex)
                  {
-                     View.HandleException(ex);
+                     View?.HandleException(ex);
                  }
             };
 
@@ -47,11 +47,15 @@ namespace Library
                 {
                     ProcessResultsAction(actionValue);
                 }
+                catch (Exception ex)
+                {
+                    View?.HandleException(ex);
+                }
                 finally
                 {
                     try
                     {
-                        View.SetWait(true);
+                        View?.SetWait(true);
                     }
                     catch (Exception ex)
                     {
@@ -82,7 +86,7 @@ namespace Library
                     }
                     catch (Exception ex)
                     {
-                        this.View.HandleException(ex);
+                        this.View?.HandleException(ex);
                     }
                 };
             }
